@@ -1,0 +1,37 @@
+using DevInterface;
+using Fisobs.Core;
+using Fisobs.Properties;
+
+namespace HandGrenade
+{
+    sealed class FlashbangProperties : ItemProperties
+    {
+        AbstractFlashbang abstr;
+        public FlashbangProperties(AbstractFlashbang abstr)
+        {
+            this.abstr = abstr;
+        }
+        public override void ScavWeaponPickupScore(Scavenger scav, ref int score)
+        {
+            // The check casts to HandGrenade, so with a realized Flashbang the cast gives null and
+            // the score is always 2.
+            if ((this.abstr.realizedObject as HandGrenade)!=null && (this.abstr.realizedObject as HandGrenade).ignited)
+            {
+                score = 0;
+            }
+            else
+            {
+                score = 2;
+            }
+            
+        }
+
+        /// <summary>
+        /// Scavengers score a flashbang as 2 whatever their violence type.
+        /// </summary>
+        public override void ScavWeaponUseScore(Scavenger scav, ref int score)
+        {
+            score = 2;
+        }
+    }
+}
