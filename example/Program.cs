@@ -1,0 +1,153 @@
+// The start: does the host's part and no more. It loads the plug-in as BepInEx would, runs the
+// game's mod init, shows the options menu, then throws one grenade (frag, flashbang or smoke) in a
+// room with a player and a scavenger and prints what each tick adds.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using DinoLib;
+using HandGrenade;
+using Menu.Remix;
+using Menu.Remix.MixedUI;
+using RWCustom;
+using Smoke;
+
+string kind = args.Length > 0 ? args[0] : "frag";
+string modFolder = Path.Combine(AppContext.BaseDirectory, "mod");
+JsonElement modInfo = JsonDocument.Parse(File.ReadAllText(Path.Combine(modFolder, "modinfo.json"))).RootElement;
+ModManager.ActiveMods.Add(new ModManager.Mod { id = modInfo.GetProperty("id").GetString(), name = modInfo.GetProperty("name").GetString(), version = modInfo.GetProperty("version").GetString(), path = modFolder });
+ModManager.ActiveMods.Add(new ModManager.Mod { id = "expeditionenhanced", name = "Expedition Enhanced", path = "" });
+
+new HandGrenadeMain().OnEnable();
+var rainWorld = new RainWorld();
+rainWorld.OnModsInit();
+rainWorld.PostModsInit();
+
+OptionInterface menu = MachineConnector.GetRegisteredOI(HandGrenadeMain.PLUGIN_GUID);
+menu.Initialize();
+foreach (OpTab tab in menu.Tabs)
+{
+    Console.WriteLine($"Tab \"{tab.name}\"");
+    foreach (UIelement item in tab.items)
+    {
+        Console.WriteLine(item is UIconfig control
+            ? $"  {item.GetType().Name} at {item.pos}: {control.cfgEntry.key} = {control.cfgEntry.defaultValue} ({item.description})"
+            : $"  {item.GetType().Name} at {item.pos}: \"{((OpLabel)item).text}\"");
+    }
+}
+
+var game = new RainWorldGame(new ProcessManager(rainWorld));
+var abstractRoom = new AbstractRoom("SU_A01", 0, game.world);
+var room = new Room(game, game.world, abstractRoom);
+game.cameras = new[] { new RoomCamera(room) };
+Player player = (Player)AddCreature(10, a => new Player(a, game.world));
+Creature scavenger = AddCreature(90, a => new Scavenger(a, game.world));
+
+var position = new WorldCoordinate(0, 10, 0, -1);
+AbstractPhysicalObject abstractGrenade = kind switch
+{
+    "flashbang" => new AbstractFlashbang(game.world, position, game.GetNewID()),
+    "smoke" => new AbstractSmokeGrenade(game.world, position, game.GetNewID()),
+    _ => new AbstractFragGrenade(game.world, position, game.GetNewID()),
+};
+abstractRoom.AddEntity(abstractGrenade);
+abstractGrenade.RealizeInRoom();
+var grenade = (HandGrenade.HandGrenade)abstractGrenade.realizedObject;
+player.SlugcatGrab(grenade, 0);
+Console.WriteLine($"Player holds a {grenade.GetType().Name}; scavenger at {scavenger.mainBodyChunk.pos}");
+
+int tick = 0, runStart = 0, runEnd = 0;
+string lastLine = "";
+bool printedLever = false;
+player.input[0].pckp = true;
+while (!grenade.pinPulled)
+{
+    Tick();
+}
+player.input[0].pckp = false;
+Say($"Pin out after {tick} ticks; kill tag holder: {grenade.KillTagHolder?.GetType().Name}; sprites shown: {Sprites(grenade)}");
+player.ThrowObject(0, false);
+Say($"tick {tick}: thrown from {grenade.firstChunk.pos} at {grenade.firstChunk.vel}");
+while (room.updateList.Contains(grenade))
+{
+    Tick();
+}
+Say($"tick {tick}: the {grenade.GetType().Name} is gone from the room, last at {grenade.firstChunk.pos}");
+while (room.updateList.Any(o => o is Bullet || o is FlareBomb))
+{
+    Tick();
+}
+Say($"tick {tick}: no fragment or flare is left");
+Console.WriteLine($"Scavenger: health {scavenger.health}, kill tag {scavenger.killTag?.realizedCreature?.GetType().Name ?? "none"}, deafened {scavenger.deaf}, blinded {scavenger.blinded}");
+Console.WriteLine($"Player: health {player.health}, deafened {player.deaf}, blinded {player.blinded}");
+
+Creature AddCreature(int tileX, Func<AbstractCreature, Creature> realize)
+{
+    var abstractCreature = new AbstractCreature(game.world, new WorldCoordinate(0, tileX, 0, -1), game.GetNewID());
+    abstractRoom.AddEntity(abstractCreature);
+    Creature creature = realize(abstractCreature);
+    creature.PlaceInRoom(room);
+    return creature;
+}
+
+string Sprites(IDrawable drawable)
+{
+    FSprite[] sprites = game.cameras[0].spriteLeasers.First(s => s.drawableObject == drawable).sprites;
+    return string.Join(", ", sprites.Select(s => s.elementName + (s.isVisible ? "" : " (hidden)")));
+}
+
+// One room tick, then a line with what it added, its sounds and its noise; a run of like lines is
+// printed once with its range of ticks.
+void Tick()
+{
+    var before = new HashSet<UpdatableAndDeletable>(room.updateList);
+    var heard = new HashSet<ChunkSoundEmitter>(room.sounds);
+    int noises = room.noises.Count;
+    room.Update();
+    game.cameras[0].DrawUpdate(1f);
+    tick++;
+    var added = room.updateList.Where(o => !before.Contains(o)).GroupBy(Describe).Select(g => g.Count() > 1 ? $"{g.Count()} {g.Key}" : g.Key).ToList();
+    added.AddRange(room.sounds.Where(s => !heard.Contains(s)).Select(s => $"sound {s.soundID}"));
+    added.AddRange(room.noises.Skip(noises).Select(n => $"noise {n.strength}"));
+    if (grenade.leverReleased && !printedLever && (printedLever = true))
+    {
+        added.Add($"grenade sprites shown: {Sprites(grenade)}");
+    }
+    foreach (BlackHaze haze in room.updateList.OfType<BlackHaze>().Where(h => tick % 50 == 0))
+    {
+        added.Add($"haze at {haze.pos} has emitted {haze.smokeEmitted} smoke, {haze.bigSmokeEmitted} big");
+    }
+    string line = string.Join(", ", added);
+    if (line != lastLine || line == "")
+    {
+        Flush();
+        runStart = tick;
+        lastLine = line;
+    }
+    runEnd = tick;
+}
+
+void Flush()
+{
+    if (lastLine != "")
+    {
+        Console.WriteLine((runStart == runEnd ? $"tick {runStart}: " : $"ticks {runStart}-{runEnd}, each: ") + lastLine);
+    }
+    lastLine = "";
+}
+
+void Say(string text)
+{
+    Flush();
+    Console.WriteLine(text);
+}
+
+string Describe(UpdatableAndDeletable obj) => obj switch
+{
+    Explosion e => $"Explosion (rad {e.rad}, damage {e.damage}, stun {e.stun})",
+    Bullet b => $"Bullet (damage {b.damage})",
+    FirecrackerPlant.ScareObject s => $"ScareObject (range {s.fearRange})",
+    PhysicalObject p => $"{p.GetType().Name} at {p.firstChunk.pos} moving {p.firstChunk.vel}",
+    _ => obj.GetType().Name,
+};

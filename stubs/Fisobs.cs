@@ -1,0 +1,116 @@
+// Small working replacement for the Fisobs library (custom items for the host game), written from the
+// plug-in's calls: it keeps each registered fisob by its object type and adds its sandbox unlocks.
+using System.Collections.Generic;
+using Fisobs.Items;
+using Fisobs.Properties;
+using Fisobs.Sandbox;
+
+namespace Fisobs.Core
+{
+    public static class Content
+    {
+        public static readonly Dictionary<AbstractPhysicalObject.AbstractObjectType, Fisob> fisobs = new Dictionary<AbstractPhysicalObject.AbstractObjectType, Fisob>();
+
+        public static void Register(params Fisob[] content)
+        {
+            foreach (Fisob fisob in content)
+            {
+                fisobs[fisob.Type] = fisob;
+                foreach (SandboxUnlock unlock in fisob.SandboxUnlocks)
+                {
+                    MultiplayerUnlocks.ItemUnlockList.Add(unlock.Type);
+                }
+            }
+        }
+    }
+
+    public struct EntitySaveData
+    {
+        public AbstractPhysicalObject.AbstractObjectType Type;
+        public EntityID ID;
+        public WorldCoordinate Pos;
+        public string CustomData;
+    }
+}
+
+namespace Fisobs.Items
+{
+    public abstract class Fisob
+    {
+        public readonly List<SandboxUnlock> SandboxUnlocks = new List<SandboxUnlock>();
+
+        protected Fisob(AbstractPhysicalObject.AbstractObjectType type)
+        {
+            Type = type;
+        }
+
+        public AbstractPhysicalObject.AbstractObjectType Type { get; }
+
+        public SandboxPerformanceCost SandboxPerformanceCost { get; set; }
+
+        protected void RegisterUnlock(MultiplayerUnlocks.SandboxUnlockID type, MultiplayerUnlocks.SandboxUnlockID parent = null, int data = 0)
+        {
+            SandboxUnlocks.Add(new SandboxUnlock(type, parent, data));
+        }
+
+        public abstract AbstractPhysicalObject Parse(World world, Core.EntitySaveData saveData, SandboxUnlock unlock);
+
+        public virtual ItemProperties Properties(PhysicalObject forObject) => null;
+    }
+}
+
+namespace Fisobs.Properties
+{
+    /// <summary>An item's answers to the game's questions; each leaves the game's own answer by default.</summary>
+    public abstract class ItemProperties
+    {
+        public virtual void Throwable(Player player, ref bool throwable)
+        {
+        }
+
+        public virtual void Grabability(Player player, ref Player.ObjectGrabability grabability)
+        {
+        }
+
+        public virtual void ScavCollectScore(Scavenger scavenger, ref int score)
+        {
+        }
+
+        public virtual void ScavWeaponPickupScore(Scavenger scav, ref int score)
+        {
+        }
+
+        public virtual void ScavWeaponUseScore(Scavenger scav, ref int score)
+        {
+        }
+    }
+}
+
+namespace Fisobs.Sandbox
+{
+    public struct SandboxPerformanceCost
+    {
+        public float Linear;
+        public float Exponential;
+
+        public SandboxPerformanceCost(float linear, float exponential)
+        {
+            Linear = linear;
+            Exponential = exponential;
+        }
+    }
+
+    public class SandboxUnlock
+    {
+        public readonly MultiplayerUnlocks.SandboxUnlockID Type;
+        public readonly MultiplayerUnlocks.SandboxUnlockID Parent;
+        public readonly int Data;
+
+        public SandboxUnlock(MultiplayerUnlocks.SandboxUnlockID type, MultiplayerUnlocks.SandboxUnlockID parent, int data)
+        {
+            Type = type;
+            Parent = parent;
+            Data = data;
+        }
+    }
+}
