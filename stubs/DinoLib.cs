@@ -37,7 +37,7 @@ namespace DinoLib
             this.dir = dir.normalized;
             this.damage = damage;
             this.speed = speed;
-            this.lifeTime = Mathf.Lerp(0f, lifeTime, range / (speed * lifeTime));
+            this.lifeTime = System.Math.Min(lifeTime, range / speed);
         }
 
         public override void Update(bool eu)

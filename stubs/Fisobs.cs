@@ -26,10 +26,8 @@ namespace Fisobs.Core
 
     public struct EntitySaveData
     {
-        public AbstractPhysicalObject.AbstractObjectType Type;
         public EntityID ID;
         public WorldCoordinate Pos;
-        public string CustomData;
     }
 }
 
@@ -48,9 +46,9 @@ namespace Fisobs.Items
 
         public SandboxPerformanceCost SandboxPerformanceCost { get; set; }
 
-        protected void RegisterUnlock(MultiplayerUnlocks.SandboxUnlockID type, MultiplayerUnlocks.SandboxUnlockID parent = null, int data = 0)
+        protected void RegisterUnlock(MultiplayerUnlocks.SandboxUnlockID type, MultiplayerUnlocks.SandboxUnlockID parent = null)
         {
-            SandboxUnlocks.Add(new SandboxUnlock(type, parent, data));
+            SandboxUnlocks.Add(new SandboxUnlock(type, parent));
         }
 
         public abstract AbstractPhysicalObject Parse(World world, Core.EntitySaveData saveData, SandboxUnlock unlock);
@@ -104,13 +102,11 @@ namespace Fisobs.Sandbox
     {
         public readonly MultiplayerUnlocks.SandboxUnlockID Type;
         public readonly MultiplayerUnlocks.SandboxUnlockID Parent;
-        public readonly int Data;
 
-        public SandboxUnlock(MultiplayerUnlocks.SandboxUnlockID type, MultiplayerUnlocks.SandboxUnlockID parent, int data)
+        public SandboxUnlock(MultiplayerUnlocks.SandboxUnlockID type, MultiplayerUnlocks.SandboxUnlockID parent)
         {
             Type = type;
             Parent = parent;
-            Data = data;
         }
     }
 }

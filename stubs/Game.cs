@@ -784,10 +784,7 @@ public class Player : Creature
     public enum ObjectGrabability
     {
         CantGrab,
-        OneHand,
-        BigOneHand,
-        TwoHands,
-        Drag
+        OneHand
     }
 
     public struct InputPackage
