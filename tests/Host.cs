@@ -55,5 +55,15 @@ namespace HandGrenade.Tests
             abstractObject.RealizeInRoom();
             return (T)abstractObject.realizedObject;
         }
+
+        /// <summary>Adds a creature to the room at tile (tileX, 0), realized there.</summary>
+        public static T AddCreature<T>(Room room, int tileX, Func<AbstractCreature, T> realize) where T : Creature
+        {
+            var abstractCreature = new AbstractCreature(room.world, new WorldCoordinate(0, tileX, 0, -1), room.game.GetNewID());
+            room.abstractRoom.AddEntity(abstractCreature);
+            T creature = realize(abstractCreature);
+            creature.PlaceInRoom(room);
+            return creature;
+        }
     }
 }
