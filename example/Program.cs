@@ -1,10 +1,14 @@
 // The start: does the host's part and no more. It loads the plug-in as BepInEx would, runs the
-// game's mod init, shows the options menu, then throws one grenade (frag, flashbang or smoke) in a
-// room with a player and a scavenger and prints what each tick adds.
+// game's mod init, shows the options menu and sets the values given as key=value, then throws one
+// grenade (frag, flashbang or smoke) in a room with a player and a scavenger and prints what each
+// tick adds; or, with "scavengers", shows the game's questions about the grenades, a treasury, an
+// outpost and scavengers re-gearing in their den.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using DinoLib;
 using HandGrenade;
@@ -12,6 +16,7 @@ using Menu.Remix;
 using Menu.Remix.MixedUI;
 using RWCustom;
 using Smoke;
+using UnityEngine;
 
 string kind = args.Length > 0 ? args[0] : "frag";
 string modFolder = Path.Combine(AppContext.BaseDirectory, "mod");
@@ -36,6 +41,13 @@ foreach (OpTab tab in menu.Tabs)
             : $"  {item.GetType().Name} at {item.pos}: \"{((OpLabel)item).text}\"");
     }
 }
+foreach (string[] setting in args.Skip(1).Select(a => a.Split('=')))
+{
+    ConfigurableBase configurable = menu.config.configurables.Single(c => c.key == setting[0]);
+    FieldInfo value = configurable.GetType().GetField("Value");
+    value.SetValue(configurable, Convert.ChangeType(setting[1], value.FieldType, CultureInfo.InvariantCulture));
+    Console.WriteLine($"Set {setting[0]} = {setting[1]}");
+}
 
 var game = new RainWorldGame(new ProcessManager(rainWorld));
 var abstractRoom = new AbstractRoom("SU_A01", 0, game.world);
@@ -45,6 +57,11 @@ Player player = (Player)AddCreature(10, a => new Player(a, game.world));
 Creature scavenger = AddCreature(90, a => new Scavenger(a, game.world));
 
 var position = new WorldCoordinate(0, 10, 0, -1);
+if (kind == "scavengers")
+{
+    Scavengers();
+    return;
+}
 AbstractPhysicalObject abstractGrenade = kind switch
 {
     "flashbang" => new AbstractFlashbang(game.world, position, game.GetNewID()),
@@ -90,6 +107,48 @@ Creature AddCreature(int tileX, Func<AbstractCreature, Creature> realize)
     creature.PlaceInRoom(room);
     return creature;
 }
+
+void Scavengers()
+{
+    var scav = (Scavenger)scavenger;
+    foreach (AbstractPhysicalObject abstractObject in new AbstractPhysicalObject[] { new AbstractFragGrenade(game.world, position, game.GetNewID()), new AbstractFlashbang(game.world, position, game.GetNewID()), new AbstractSmokeGrenade(game.world, position, game.GetNewID()) })
+    {
+        abstractRoom.AddEntity(abstractObject);
+        abstractObject.RealizeInRoom();
+        var item = (HandGrenade.HandGrenade)abstractObject.realizedObject;
+        string useScores = string.Join(", ", new[] { ScavengerAI.ViolenceType.Lethal, ScavengerAI.ViolenceType.NonLethal }.Select(v => { scav.AI.currentViolenceType = v; return $"{scav.AI.WeaponScore(item, false)} when {v}"; }));
+        string pickupUnlit = $"{scav.AI.WeaponScore(item, true)}";
+        item.ignited = true;
+        Console.WriteLine($"{item.GetType().Name}: throwable {player.IsObjectThrowable(item)}, {player.Grabability(item)}; scavenger scores: collect {scav.AI.CollectScore(item)}, pick up {pickupUnlit} (lit {scav.AI.WeaponScore(item, true)}), use {useScores}");
+    }
+
+    var treasury = new ScavengerTreasury(room, new PlacedObject(new Vector2(410f, 30f)));
+    Console.WriteLine($"Treasury on tiles {treasury.tiles.First().x}-{treasury.tiles.Last().x}: {Kinds(treasury.property)}");
+    var outpost = new ScavengerOutpost(new PlacedObject(new Vector2(1010f, 30f)), room);
+    Console.WriteLine($"Outpost on tiles {outpost.scavAccessibleTiles.First().x}-{outpost.scavAccessibleTiles.Last().x}, first realization: {Kinds(outpost.outPostProperty)}");
+    abstractRoom.firstTimeRealized = false;
+    Console.WriteLine($"Outpost, room realized again: {Kinds(new ScavengerOutpost(new PlacedObject(new Vector2(1010f, 30f)), room).outPostProperty)}");
+
+    foreach (var mission in new[] { ScavengerAbstractAI.ScavengerSquad.MissionID.HuntCreature, ScavengerAbstractAI.ScavengerSquad.MissionID.None })
+    {
+        var grenades = new List<AbstractPhysicalObject>();
+        int geared = 0;
+        for (int i = 0; i < 100; i++)
+        {
+            var den = new ScavengerAbstractAI(game.world, new AbstractCreature(game.world, position, game.GetNewID())) { squad = new ScavengerAbstractAI.ScavengerSquad { missionType = mission } };
+            new AbstractPhysicalObject.CreatureGripStick(den.parent, new AbstractPhysicalObject(game.world, AbstractPhysicalObject.AbstractObjectType.ScavengerBomb, null, position, game.GetNewID()), 0, true);
+            den.ReGearInDen();
+            grenades.AddRange(den.parent.stuckObjects.OfType<AbstractPhysicalObject.CreatureGripStick>().Where(g => g.grasp == 1).Select(g => g.B));
+            den.UpdateMissionAppropriateGear();
+            geared += den.missionAppropriateGear ? 1 : 0;
+        }
+        Console.WriteLine($"100 scavengers of a {mission} squad re-geared in their den, each holding a bomb in grasp 0: grasp 1 got {Kinds(grenades)}; {geared} count as geared for their mission");
+    }
+}
+
+string Kinds(IEnumerable<AbstractPhysicalObject> objects) => objects.Any()
+    ? string.Join(", ", objects.GroupBy(o => o.GetType().Name).Select(g => $"{g.Count()} {g.Key}"))
+    : "nothing";
 
 string Sprites(IDrawable drawable)
 {

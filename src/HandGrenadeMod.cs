@@ -68,6 +68,7 @@ namespace HandGrenade
             Content.Register(new SmokeGrenadeFisob());
 
             On.ScavengerAbstractAI.UpdateMissionAppropriateGear += ScavMissionAppropriateGearHook;
+            On.ScavengerAbstractAI.ReGearInDen += ScavGearHook;
             
             On.ScavengerOutpost.ctor += ScavengerOutpostHook;
 
@@ -254,6 +255,11 @@ namespace HandGrenade
             {
                 return;
             }
+            // ScavGrenadeSpawnChance acts as a percentage, so a chance of 0 gives no grenade.
+            if (UnityEngine.Random.value * 100 >= ScavGrenadeSpawnChance)
+            {
+                return;
+            }
 
             Debug.Log("Scav Grenade0");
             if (self.squad.missionType == ScavengerAbstractAI.ScavengerSquad.MissionID.HuntCreature || self.squad.missionType == ScavengerAbstractAI.ScavengerSquad.MissionID.ProtectCreature || self.squad.missionType == ScavengerAbstractAI.ScavengerSquad.MissionID.GuardOutpost)
@@ -277,8 +283,8 @@ namespace HandGrenade
                         }
                         else
                         {
-                            absCreature.stuckObjects[i].Deactivate();
                             absCreature.stuckObjects[i].B.Destroy();
+                            absCreature.stuckObjects[i].Deactivate();
                         }
                     }
                 }

@@ -1,5 +1,6 @@
 // Small working replacement for the Fisobs library (custom items for the host game), written from the
-// plug-in's calls: it keeps each registered fisob by its object type and adds its sandbox unlocks.
+// plug-in's calls: it keeps each registered fisob by its object type, adds its sandbox unlocks, and
+// answers the game's questions about its items through the fisob's properties.
 using System.Collections.Generic;
 using Fisobs.Items;
 using Fisobs.Properties;
@@ -10,6 +11,45 @@ namespace Fisobs.Core
     public static class Content
     {
         public static readonly Dictionary<AbstractPhysicalObject.AbstractObjectType, Fisob> fisobs = new Dictionary<AbstractPhysicalObject.AbstractObjectType, Fisob>();
+
+        // The game's questions about an item of a registered type go to its fisob's properties,
+        // which may change the game's own answer.
+        static Content()
+        {
+            On.Player.Grabability += (orig, self, obj) =>
+            {
+                Player.ObjectGrabability grabability = orig(self, obj);
+                PropertiesOf(obj)?.Grabability(self, ref grabability);
+                return grabability;
+            };
+            On.Player.IsObjectThrowable += (orig, self, obj) =>
+            {
+                bool throwable = orig(self, obj);
+                PropertiesOf(obj)?.Throwable(self, ref throwable);
+                return throwable;
+            };
+            On.ScavengerAI.CollectScore += (orig, self, obj) =>
+            {
+                int score = orig(self, obj);
+                PropertiesOf(obj)?.ScavCollectScore(self.scavenger, ref score);
+                return score;
+            };
+            On.ScavengerAI.WeaponScore += (orig, self, obj, pickupDropInsteadOfWeaponSelection) =>
+            {
+                int score = orig(self, obj, pickupDropInsteadOfWeaponSelection);
+                if (pickupDropInsteadOfWeaponSelection)
+                {
+                    PropertiesOf(obj)?.ScavWeaponPickupScore(self.scavenger, ref score);
+                }
+                else
+                {
+                    PropertiesOf(obj)?.ScavWeaponUseScore(self.scavenger, ref score);
+                }
+                return score;
+            };
+        }
+
+        private static ItemProperties PropertiesOf(PhysicalObject obj) => fisobs.TryGetValue(obj.abstractPhysicalObject.type, out Fisob fisob) ? fisob.Properties(obj) : null;
 
         public static void Register(params Fisob[] content)
         {

@@ -165,6 +165,13 @@ public class PlacedObject
     {
         this.pos = pos;
     }
+
+    /// <summary>The floor's tiles (y = 0) within 5 tiles of the object; none when it is more than 5 tiles up.</summary>
+    internal IEnumerable<IntVector2> FloorTilesNear()
+    {
+        int x = (int)Math.Floor(pos.x / 20f);
+        return Math.Floor(pos.y / 20f) > 5 ? Enumerable.Empty<IntVector2>() : Enumerable.Range(x - 5, 11).Select(tileX => new IntVector2(tileX, 0));
+    }
 }
 
 public static class Noise
@@ -808,6 +815,11 @@ public class Player : Creature
 
     public void SlugcatGrab(PhysicalObject obj, int graspUsed) => Grab(obj, graspUsed);
 
+    // The host's questions about an object: a weapon is held in one hand and thrown; mods may answer otherwise for theirs.
+    public ObjectGrabability Grabability(PhysicalObject obj) => On.Player.Run_Grabability((self, o) => o is Weapon ? ObjectGrabability.OneHand : ObjectGrabability.CantGrab)(this, obj);
+
+    public bool IsObjectThrowable(PhysicalObject obj) => On.Player.Run_IsObjectThrowable((self, o) => o is Weapon)(this, obj);
+
     /// <summary>The host's throw: the hand lets go and the weapon goes the way the input points, forward when none.</summary>
     public void ThrowObject(int grasp, bool eu)
     {
@@ -830,14 +842,22 @@ public class ScavengerAI
     }
 
     public ViolenceType currentViolenceType;
+    public Scavenger scavenger;
+
+    // The host's scores: nothing is worth collecting of itself, and any weapon scores 1 to pick up
+    // (pickupDropInsteadOfWeaponSelection) or to use.
+    public int CollectScore(PhysicalObject obj) => On.ScavengerAI.Run_CollectScore((self, o) => 0)(this, obj);
+
+    public int WeaponScore(PhysicalObject obj, bool pickupDropInsteadOfWeaponSelection) => On.ScavengerAI.Run_WeaponScore((self, o, pickup) => o is Weapon ? 1 : 0)(this, obj, pickupDropInsteadOfWeaponSelection);
 }
 
 public class Scavenger : Creature
 {
-    public ScavengerAI AI = new ScavengerAI();
+    public ScavengerAI AI;
 
     public Scavenger(AbstractCreature abstractCreature, World world) : base(abstractCreature, world, 4)
     {
+        AI = new ScavengerAI { scavenger = this };
     }
 }
 
@@ -877,7 +897,11 @@ public class ScavengerTreasury : UpdatableAndDeletable
     public readonly List<IntVector2> tiles = new List<IntVector2>();
     public readonly List<AbstractPhysicalObject> property = new List<AbstractPhysicalObject>();
 
-    public ScavengerTreasury(Room room, PlacedObject placedObj) => On.ScavengerTreasury.Run_ctor((self, r, p) => self.room = r)(this, room, placedObj);
+    public ScavengerTreasury(Room room, PlacedObject placedObj) => On.ScavengerTreasury.Run_ctor((self, r, p) =>
+    {
+        self.room = r;
+        self.tiles.AddRange(p.FloorTilesNear());
+    })(this, room, placedObj);
 }
 
 public class ScavengerOutpost : UpdatableAndDeletable
@@ -885,7 +909,11 @@ public class ScavengerOutpost : UpdatableAndDeletable
     public readonly List<IntVector2> scavAccessibleTiles = new List<IntVector2>();
     public readonly List<AbstractPhysicalObject> outPostProperty = new List<AbstractPhysicalObject>();
 
-    public ScavengerOutpost(PlacedObject placedObj, Room room) => On.ScavengerOutpost.Run_ctor((self, p, r) => self.room = r)(this, placedObj, room);
+    public ScavengerOutpost(PlacedObject placedObj, Room room) => On.ScavengerOutpost.Run_ctor((self, p, r) =>
+    {
+        self.room = r;
+        self.scavAccessibleTiles.AddRange(p.FloorTilesNear());
+    })(this, placedObj, room);
 }
 
 public class FirecrackerPlant

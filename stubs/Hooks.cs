@@ -84,5 +84,28 @@ namespace On
         public delegate void hook_Update(orig_Update orig, global::Player self, bool eu);
         public static event hook_Update Update;
         internal static orig_Update Run_Update(orig_Update body) => HookChain.Wrap(Update, body, (h, o) => (self, eu) => h(o, self, eu));
+
+        public delegate global::Player.ObjectGrabability orig_Grabability(global::Player self, global::PhysicalObject obj);
+        public delegate global::Player.ObjectGrabability hook_Grabability(orig_Grabability orig, global::Player self, global::PhysicalObject obj);
+        public static event hook_Grabability Grabability;
+        internal static orig_Grabability Run_Grabability(orig_Grabability body) => HookChain.Wrap(Grabability, body, (h, o) => (self, obj) => h(o, self, obj));
+
+        public delegate bool orig_IsObjectThrowable(global::Player self, global::PhysicalObject obj);
+        public delegate bool hook_IsObjectThrowable(orig_IsObjectThrowable orig, global::Player self, global::PhysicalObject obj);
+        public static event hook_IsObjectThrowable IsObjectThrowable;
+        internal static orig_IsObjectThrowable Run_IsObjectThrowable(orig_IsObjectThrowable body) => HookChain.Wrap(IsObjectThrowable, body, (h, o) => (self, obj) => h(o, self, obj));
+    }
+
+    public static class ScavengerAI
+    {
+        public delegate int orig_CollectScore(global::ScavengerAI self, global::PhysicalObject obj);
+        public delegate int hook_CollectScore(orig_CollectScore orig, global::ScavengerAI self, global::PhysicalObject obj);
+        public static event hook_CollectScore CollectScore;
+        internal static orig_CollectScore Run_CollectScore(orig_CollectScore body) => HookChain.Wrap(CollectScore, body, (h, o) => (self, obj) => h(o, self, obj));
+
+        public delegate int orig_WeaponScore(global::ScavengerAI self, global::PhysicalObject obj, bool pickupDropInsteadOfWeaponSelection);
+        public delegate int hook_WeaponScore(orig_WeaponScore orig, global::ScavengerAI self, global::PhysicalObject obj, bool pickupDropInsteadOfWeaponSelection);
+        public static event hook_WeaponScore WeaponScore;
+        internal static orig_WeaponScore Run_WeaponScore(orig_WeaponScore body) => HookChain.Wrap(WeaponScore, body, (h, o) => (self, obj, pickup) => h(o, self, obj, pickup));
     }
 }
