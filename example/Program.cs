@@ -2,7 +2,9 @@
 // game's mod init, shows the options menu and sets the values given as key=value, then throws one
 // grenade (frag, flashbang or smoke) in a room with a player and a scavenger and prints what each
 // tick adds; or, with "scavengers", shows the game's questions about the grenades, a treasury, an
-// outpost and scavengers re-gearing in their den.
+// outpost and scavengers re-gearing in their den; with "saves", grenades loaded from their save
+// strings and plain objects realized; with "replace", a bomb in a player's hand after one update;
+// with "expedition", the registered perks and what they give at an expedition's start.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,10 +59,20 @@ Player player = (Player)AddCreature(10, a => new Player(a, game.world));
 Creature scavenger = AddCreature(90, a => new Scavenger(a, game.world));
 
 var position = new WorldCoordinate(0, 10, 0, -1);
-if (kind == "scavengers")
+switch (kind)
 {
-    Scavengers();
-    return;
+    case "scavengers":
+        Scavengers();
+        return;
+    case "saves":
+        Saves();
+        return;
+    case "replace":
+        Replace();
+        return;
+    case "expedition":
+        Expedition();
+        return;
 }
 AbstractPhysicalObject abstractGrenade = kind switch
 {
@@ -143,6 +155,54 @@ void Scavengers()
             geared += den.missionAppropriateGear ? 1 : 0;
         }
         Console.WriteLine($"100 scavengers of a {mission} squad re-geared in their den, each holding a bomb in grasp 0: grasp 1 got {Kinds(grenades)}; {geared} count as geared for their mission");
+    }
+}
+
+void Saves()
+{
+    var grenades = new AbstractPhysicalObject[] { new AbstractFragGrenade(game.world, position, game.GetNewID()), new AbstractFlashbang(game.world, position, game.GetNewID()), new AbstractSmokeGrenade(game.world, position, game.GetNewID()) };
+    foreach (AbstractPhysicalObject saved in grenades)
+    {
+        AbstractPhysicalObject loaded = SaveState.AbstractPhysicalObjectFromString(game.world, saved.ToString());
+        abstractRoom.AddEntity(loaded);
+        loaded.RealizeInRoom();
+        Console.WriteLine($"\"{saved}\" loads as {loaded.GetType().Name} {loaded.ID} at {loaded.pos.x}.{loaded.pos.y}, realized as {loaded.realizedObject.GetType().Name}");
+    }
+    foreach (AbstractPhysicalObject.AbstractObjectType type in grenades.Select(g => g.type).Concat(new[] { EnumExt_Grenade.pinType, EnumExt_Grenade.leverType, EnumExt_Grenade.flareType }))
+    {
+        AbstractPhysicalObject plain = type == EnumExt_Grenade.flareType
+            ? new AbstractConsumable(game.world, type, null, position, game.GetNewID(), -1, -1, null)
+            : new AbstractPhysicalObject(game.world, type, null, position, game.GetNewID());
+        abstractRoom.AddEntity(plain);
+        plain.RealizeInRoom();
+        PhysicalObject realized = room.updateList.OfType<PhysicalObject>().Single(o => o.abstractPhysicalObject.ID.Equals(plain.ID));
+        Console.WriteLine($"A plain {plain.GetType().Name} of type {type} ({plain.ID}) realizes as {realized.GetType().Name} of {realized.abstractPhysicalObject.GetType().Name} {realized.abstractPhysicalObject.ID}");
+    }
+}
+
+void Replace()
+{
+    var bomb = new AbstractPhysicalObject(game.world, AbstractPhysicalObject.AbstractObjectType.ScavengerBomb, null, position, game.GetNewID());
+    abstractRoom.AddEntity(bomb);
+    bomb.RealizeInRoom();
+    player.SlugcatGrab(bomb.realizedObject, 1);
+    Console.WriteLine($"Player's hand 1 holds a {player.grasps[1].grabbed.GetType().Name}");
+    room.Update();
+    Console.WriteLine($"After the player's update hand 1 holds a {player.grasps[1]?.grabbed.GetType().Name}; the bomb is {(bomb.realizedObject.slatedForDeletetion ? "destroyed" : "kept")}");
+}
+
+void Expedition()
+{
+    Console.WriteLine($"Registered perks: {string.Join(", ", Modding.Expedition.CustomPerks.registeredPerks.Select(p => $"{p.ID} ({p.DisplayName})"))}");
+    foreach (Modding.Expedition.CustomPerk perk in Modding.Expedition.CustomPerks.registeredPerks)
+    {
+        global::Expedition.ExpeditionGame.activeUnlocks.Clear();
+        global::Expedition.ExpeditionGame.activeUnlocks.Add(perk.ID);
+        int before = abstractRoom.entities.Count;
+        ExpeditionEnhanced.ExpeditionStart.Begin(room, position);
+        var given = abstractRoom.entities.Skip(before).OfType<AbstractPhysicalObject>().ToList();
+        given.ForEach(o => o.RealizeInRoom());
+        Console.WriteLine($"An expedition started with {perk.ID}: the starting room gets {string.Join(", ", given.Select(o => o.type))}, realized as {string.Join(", ", given.Select(o => room.updateList.OfType<PhysicalObject>().Single(r => r.abstractPhysicalObject.ID.Equals(o.ID)).GetType().Name))}");
     }
 }
 

@@ -1,6 +1,7 @@
 // Small working replacement for the Fisobs library (custom items for the host game), written from the
-// plug-in's calls: it keeps each registered fisob by its object type, adds its sandbox unlocks, and
-// answers the game's questions about its items through the fisob's properties.
+// plug-in's calls: it keeps each registered fisob by its object type, adds its sandbox unlocks, loads
+// saved items of its type through its Parse, and answers the game's questions about its items
+// through the fisob's properties.
 using System.Collections.Generic;
 using Fisobs.Items;
 using Fisobs.Properties;
@@ -12,10 +13,15 @@ namespace Fisobs.Core
     {
         public static readonly Dictionary<AbstractPhysicalObject.AbstractObjectType, Fisob> fisobs = new Dictionary<AbstractPhysicalObject.AbstractObjectType, Fisob>();
 
-        // The game's questions about an item of a registered type go to its fisob's properties,
-        // which may change the game's own answer.
+        // A saved item of a registered type loads through its fisob's Parse. The game's questions
+        // about such an item go to its fisob's properties, which may change the game's own answer.
         static Content()
         {
+            On.SaveState.AbstractPhysicalObjectFromString += (orig, world, objString) =>
+            {
+                AbstractPhysicalObject saved = orig(world, objString);
+                return fisobs.TryGetValue(saved.type, out Fisob fisob) ? fisob.Parse(world, new EntitySaveData { ID = saved.ID, Pos = saved.pos }, null) : saved;
+            };
             On.Player.Grabability += (orig, self, obj) =>
             {
                 Player.ObjectGrabability grabability = orig(self, obj);

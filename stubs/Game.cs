@@ -52,6 +52,13 @@ public struct WorldCoordinate
     }
 
     public IntVector2 Tile => new IntVector2(x, y);
+
+    /// <summary>Reads "room.x.y", as SaveToString writes it.</summary>
+    public static WorldCoordinate FromString(string s)
+    {
+        int[] parts = s.Split('.').Select(int.Parse).ToArray();
+        return new WorldCoordinate(parts[0], parts[1], parts[2], -1);
+    }
 }
 
 public struct EntityID
@@ -66,6 +73,12 @@ public struct EntityID
     }
 
     public override string ToString() => "ID." + spawner + "." + number;
+
+    public static EntityID FromString(string s)
+    {
+        string[] parts = s.Split('.');
+        return new EntityID(int.Parse(parts[1]), int.Parse(parts[2]));
+    }
 }
 
 public static class ModManager
@@ -86,6 +99,16 @@ public class RainWorld
     public void OnModsInit() => On.RainWorld.Run_OnModsInit(self => { })(this);
 
     public void PostModsInit() => On.RainWorld.Run_PostModsInit(self => { })(this);
+}
+
+public static class SaveState
+{
+    /// <summary>Loads an object from its save string (ID, type, room.x.y, custom data); the host knows no item of its own, so it gives a plain object of that type.</summary>
+    public static AbstractPhysicalObject AbstractPhysicalObjectFromString(World world, string objString) => On.SaveState.Run_AbstractPhysicalObjectFromString((w, s) =>
+    {
+        string[] parts = s.Split(new[] { "<oA>" }, StringSplitOptions.None);
+        return new AbstractPhysicalObject(w, new AbstractPhysicalObject.AbstractObjectType(parts[1]), null, WorldCoordinate.FromString(parts[2]), EntityID.FromString(parts[0]));
+    })(world, objString);
 }
 
 public class ProcessManager

@@ -96,6 +96,14 @@ namespace On
         internal static orig_IsObjectThrowable Run_IsObjectThrowable(orig_IsObjectThrowable body) => HookChain.Wrap(IsObjectThrowable, body, (h, o) => (self, obj) => h(o, self, obj));
     }
 
+    public static class SaveState
+    {
+        public delegate global::AbstractPhysicalObject orig_AbstractPhysicalObjectFromString(global::World world, string objString);
+        public delegate global::AbstractPhysicalObject hook_AbstractPhysicalObjectFromString(orig_AbstractPhysicalObjectFromString orig, global::World world, string objString);
+        public static event hook_AbstractPhysicalObjectFromString AbstractPhysicalObjectFromString;
+        internal static orig_AbstractPhysicalObjectFromString Run_AbstractPhysicalObjectFromString(orig_AbstractPhysicalObjectFromString body) => HookChain.Wrap(AbstractPhysicalObjectFromString, body, (h, o) => (world, objString) => h(o, world, objString));
+    }
+
     public static class ScavengerAI
     {
         public delegate int orig_CollectScore(global::ScavengerAI self, global::PhysicalObject obj);
