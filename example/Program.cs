@@ -57,6 +57,8 @@ var room = new Room(game, game.world, abstractRoom);
 game.cameras = new[] { new RoomCamera(room) };
 Player player = (Player)AddCreature(10, a => new Player(a, game.world));
 Creature scavenger = AddCreature(90, a => new Scavenger(a, game.world));
+// A creature resting in a den: in the room, but not realized.
+abstractRoom.AddEntity(new AbstractCreature(game.world, new WorldCoordinate(0, 50, 0, -1), game.GetNewID()));
 
 var position = new WorldCoordinate(0, 10, 0, -1);
 switch (kind)
@@ -140,6 +142,7 @@ void Scavengers()
     Console.WriteLine($"Outpost on tiles {outpost.scavAccessibleTiles.First().x}-{outpost.scavAccessibleTiles.Last().x}, first realization: {Kinds(outpost.outPostProperty)}");
     abstractRoom.firstTimeRealized = false;
     Console.WriteLine($"Outpost, room realized again: {Kinds(new ScavengerOutpost(new PlacedObject(new Vector2(1010f, 30f)), room).outPostProperty)}");
+    Console.WriteLine($"Treasury, room realized again: {Kinds(new ScavengerTreasury(room, new PlacedObject(new Vector2(410f, 30f))).property)}");
 
     foreach (var mission in new[] { ScavengerAbstractAI.ScavengerSquad.MissionID.HuntCreature, ScavengerAbstractAI.ScavengerSquad.MissionID.None })
     {
@@ -176,7 +179,7 @@ void Saves()
         abstractRoom.AddEntity(plain);
         plain.RealizeInRoom();
         PhysicalObject realized = room.updateList.OfType<PhysicalObject>().Single(o => o.abstractPhysicalObject.ID.Equals(plain.ID));
-        Console.WriteLine($"A plain {plain.GetType().Name} of type {type} ({plain.ID}) realizes as {realized.GetType().Name} of {realized.abstractPhysicalObject.GetType().Name} {realized.abstractPhysicalObject.ID}");
+        Console.WriteLine($"A plain {plain.GetType().Name} of type {type} ({plain.ID}) realizes as {realized.GetType().Name} of {realized.abstractPhysicalObject.GetType().Name} {realized.abstractPhysicalObject.ID}; the plain object is {(plain.slatedForDeletion ? "destroyed" : "kept")}");
     }
 }
 
@@ -188,7 +191,7 @@ void Replace()
     player.SlugcatGrab(bomb.realizedObject, 1);
     Console.WriteLine($"Player's hand 1 holds a {player.grasps[1].grabbed.GetType().Name}");
     room.Update();
-    Console.WriteLine($"After the player's update hand 1 holds a {player.grasps[1]?.grabbed.GetType().Name}; the bomb is {(bomb.realizedObject.slatedForDeletetion ? "destroyed" : "kept")}");
+    Console.WriteLine($"After the player's update hand 1 holds a {player.grasps[1]?.grabbed.GetType().Name}; the bomb is {(bomb.realizedObject.slatedForDeletetion ? "destroyed" : "kept")}; the room's entities hold {Kinds(abstractRoom.entities.OfType<AbstractPhysicalObject>())}");
 }
 
 void Expedition()
@@ -202,7 +205,7 @@ void Expedition()
         ExpeditionEnhanced.ExpeditionStart.Begin(room, position);
         var given = abstractRoom.entities.Skip(before).OfType<AbstractPhysicalObject>().ToList();
         given.ForEach(o => o.RealizeInRoom());
-        Console.WriteLine($"An expedition started with {perk.ID}: the starting room gets {string.Join(", ", given.Select(o => o.type))}, realized as {string.Join(", ", given.Select(o => room.updateList.OfType<PhysicalObject>().Single(r => r.abstractPhysicalObject.ID.Equals(o.ID)).GetType().Name))}");
+        Console.WriteLine($"An expedition started with {perk.ID}: the starting room gets {string.Join(", ", given.Select(o => o.GetType().Name))}, realized as {string.Join(", ", given.Select(o => room.updateList.OfType<PhysicalObject>().Single(r => r.abstractPhysicalObject.ID.Equals(o.ID)).GetType().Name))}");
     }
 }
 

@@ -25,9 +25,8 @@ namespace HandGrenade
         /// </summary>
         public override void OnStart(Room room, WorldCoordinate position)
         {
-            // The item is built as a plain AbstractPhysicalObject, not as the grenade's own
-            // abstract class.
-            AbstractPhysicalObject item = new AbstractPhysicalObject(room.world, this.StartItem, null, position, room.game.GetNewID());
+            // The item is built as the grenade's own abstract class, so it realizes as the grenade.
+            AbstractPhysicalObject item = this.StartItem == FlashbangFisob.FlashbangType ? new AbstractFlashbang(room.world, position, room.game.GetNewID()) : new AbstractFragGrenade(room.world, position, room.game.GetNewID());
             
             room.abstractRoom.AddEntity(item);
         }

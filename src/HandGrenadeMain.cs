@@ -379,8 +379,8 @@ namespace HandGrenade
                 // sight.
                 for (int p = 0; p < room.abstractRoom.creatures.Count; p++)
                 {
-                    room.abstractRoom.creatures[p].realizedCreature.Deafen(deafenTime);
-                    room.abstractRoom.creatures[p].realizedCreature.Blind(blindTime);
+                    room.abstractRoom.creatures[p].realizedCreature?.Deafen(deafenTime);
+                    room.abstractRoom.creatures[p].realizedCreature?.Blind(blindTime);
                 }
 
                 Destroy();

@@ -89,6 +89,7 @@ namespace HandGrenade
                         // The bomb is destroyed before the grab so that grasp i is free when
                         // SlugcatGrab places the grenade in the same hand.
                         bomb.Destroy();
+                        self.room.abstractRoom.AddEntity(absGrenade);
                         absGrenade.RealizeInRoom();
                         HandGrenade frag = absGrenade.realizedObject as HandGrenade;
                         self.SlugcatGrab(frag, i);
@@ -199,24 +200,27 @@ namespace HandGrenade
             // Objects of the Fisobs types that are not our own abstract subclasses are left
             // unrealized by orig. This happens, for example, when a save loads them as plain
             // AbstractPhysicalObjects. Each such object gets a proper abstract object with the
-            // same ID and position, added to its room and realized there.
+            // same ID and position, added to its room and realized there, and is then destroyed.
             if (self.realizedObject == null && self.type == FlashbangFisob.FlashbangType && !(self is AbstractFlashbang))
             {
                 AbstractFlashbang abstractFlashbang = new AbstractFlashbang(self.world, self.pos, self.ID);
                 self.Room.AddEntity(abstractFlashbang);
                 abstractFlashbang.RealizeInRoom();
+                self.Destroy();
             }
             if (self.realizedObject == null && self.type == SmokeGrenadeFisob.Smoke && !(self is AbstractSmokeGrenade))
             {
                 AbstractSmokeGrenade abstractSmokeGrenade = new AbstractSmokeGrenade(self.world, self.pos, self.ID);
                 self.Room.AddEntity(abstractSmokeGrenade);
                 abstractSmokeGrenade.RealizeInRoom();
+                self.Destroy();
             }
             if (self.realizedObject == null && self.type == GrenadeFisob.HandGrenade && !(self is AbstractFragGrenade))
             {
                 AbstractFragGrenade abstractFragGrenade = new AbstractFragGrenade(self.world, self.pos, self.ID);
                 self.Room.AddEntity(abstractFragGrenade);
                 abstractFragGrenade.RealizeInRoom();
+                self.Destroy();
             }
 
         }
@@ -297,7 +301,7 @@ namespace HandGrenade
                         if (absCreature.stuckObjects[g] is AbstractPhysicalObject.CreatureGripStick && absCreature.stuckObjects[g].A == absCreature)
                         {
                             int grasp = (absCreature.stuckObjects[g] as AbstractPhysicalObject.CreatureGripStick).grasp;
-                            absCreature.stuckObjects[g].A.stuckObjects.Remove(absCreature.stuckObjects[g]);
+                            absCreature.stuckObjects[g].Deactivate();
                             grenadeCount--;
                             occGrasps[grasp] = false;
                             break;
@@ -351,6 +355,11 @@ namespace HandGrenade
         private void ScavengerTreasuryHook(On.ScavengerTreasury.orig_ctor orig, ScavengerTreasury self, Room room, PlacedObject placedObj)
         {
             orig(self, room, placedObj);
+            // Like outpost grenades, these are placed only on a room's first realization.
+            if (!room.abstractRoom.firstTimeRealized)
+            {
+                return;
+            }
             if (spawnAmountMin > spawnAmountMax)
             {
                 spawnAmountMin = spawnAmountMax;
@@ -403,9 +412,9 @@ namespace HandGrenade
                 int maxAmount = spawnAmountMax * 2;
 
                 // generate random number of grenades
-                int spawnAmount = UnityEngine.Random.Range(minAmount, maxAmount);
+                int spawnAmount = UnityEngine.Random.Range(minAmount, maxAmount + 1);
 
-                for (int i = spawnAmount; i >= 0; i--)
+                for (int i = spawnAmount; i > 0; i--)
                 {
                     // generate random tile
                     RWCustom.IntVector2 idx = self.scavAccessibleTiles[UnityEngine.Random.Range(0, self.scavAccessibleTiles.Count)];

@@ -88,13 +88,15 @@ namespace HandGrenade.Tests
         }
 
         [Fact]
-        public void AFlashbangStunsOutburnsAPlainFlareAndDeafensAndBlindsEveryCreature()
+        public void AFlashbangStunsOutburnsAPlainFlareAndDeafensAndBlindsEveryRealizedCreature()
         {
             var (room, player, grenade) = Held<Flashbang>((world, pos, id) => new AbstractFlashbang(world, pos, id));
             HandGrenadeMain.grenadeFuseTime = 5;
             HandGrenadeMain.flashbangDeafenTime = 30;
             HandGrenadeMain.flashbangBlindTime = 70;
             Scavenger scavenger = Host.AddCreature(room, 90, a => new Scavenger(a, room.world));
+            // A creature resting in a den is in the room but not realized.
+            room.abstractRoom.AddEntity(new AbstractCreature(room.world, new WorldCoordinate(0, 50, 0, -1), room.game.GetNewID()));
             HoldPickup(room, player, grenade);
             player.ThrowObject(0, false);
             while (!grenade.slatedForDeletetion)

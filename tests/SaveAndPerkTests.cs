@@ -38,7 +38,7 @@ namespace HandGrenade.Tests
         }
 
         [Fact]
-        public void APlainObjectOfAModTypeRealizesAsItsOwnObjectWithTheSameId()
+        public void APlainObjectOfAModTypeRealizesAsItsOwnObjectWithTheSameIdAndMakesWayForIt()
         {
             Room room = Host.NewRoom();
             foreach (var (type, realized, abstractType) in new[]
@@ -59,6 +59,7 @@ namespace HandGrenade.Tests
                 PhysicalObject realizedObject = RealizedWithId(room, plain.ID);
                 Assert.IsType(realized, realizedObject);
                 Assert.IsType(abstractType, realizedObject.abstractPhysicalObject);
+                Assert.Equal(realizedObject.abstractPhysicalObject != plain, plain.slatedForDeletion);
             }
         }
 
@@ -79,6 +80,7 @@ namespace HandGrenade.Tests
                         room.Update();
                         Assert.IsType(replace ? typeof(HandGrenade) : typeof(ScavengerBomb), player.grasps[hand].grabbed);
                         Assert.Equal(replace, bomb.slatedForDeletetion);
+                        Assert.Contains(player.grasps[hand].grabbed.abstractPhysicalObject, room.abstractRoom.entities);
                     }
                 }
             }
@@ -120,6 +122,7 @@ namespace HandGrenade.Tests
                     Assert.Contains(item.type, types);
                     item.RealizeInRoom();
                     Assert.IsType(GrenadeOfType[item.type], RealizedWithId(room, item.ID));
+                    Assert.Same(item, RealizedWithId(room, item.ID).abstractPhysicalObject);
                 }
             }
             ExpeditionGame.activeUnlocks.Clear();

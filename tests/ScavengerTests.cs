@@ -57,7 +57,7 @@ namespace HandGrenade.Tests
         }
 
         [Fact]
-        public void ATreasuryGetsFromMinToMaxGrenadesOnItsTilesAsItsProperty()
+        public void ATreasuryGetsFromMinToMaxGrenadesOnItsTilesAsItsPropertyOnlyOnItsRoomsFirstRealization()
         {
             Room room = Host.NewRoom();
             HandGrenadeMain.spawnAmountMin = 2;
@@ -74,6 +74,8 @@ namespace HandGrenade.Tests
                 });
             }
             Assert.Equal(new[] { 2, 3, 4 }, counts.OrderBy(c => c));
+            room.abstractRoom.firstTimeRealized = false;
+            Assert.Empty(new ScavengerTreasury(room, new PlacedObject(OnTheFloor)).property);
         }
 
         [Fact]
