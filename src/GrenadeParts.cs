@@ -12,7 +12,7 @@ namespace HandGrenade
         public GrenadePin(AbstractPhysicalObject abstractPhysicalObject, World world) : base(abstractPhysicalObject)
         {
             bodyChunks = new BodyChunk[1];
-            bodyChunks[0] = new BodyChunk(this, 0, new Vector2(0f, 0f), 2f, 0.02f);
+            bodyChunks[0] = new BodyChunk(this, 0, Vector2.zero, 2f, 0.02f);
             bodyChunkConnections = new BodyChunkConnection[0];
             airFriction = 0.999f;
             gravity = 0.9f;

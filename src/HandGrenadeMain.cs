@@ -35,7 +35,7 @@ namespace HandGrenade
             // Abstr stays null when the abstract object is some other type.
             if (abstr is AbstractFragGrenade) Abstr = abstr as AbstractFragGrenade;
             bodyChunks = new BodyChunk[1];
-            bodyChunks[0] = new BodyChunk(this, 0, new Vector2(0f, 0f), 11f, 0.2f);
+            bodyChunks[0] = new BodyChunk(this, 0, Vector2.zero, 11f, 0.2f);
             bodyChunkConnections = new BodyChunkConnection[0];
             airFriction = 0.999f;
             gravity = 0.9f;
@@ -72,7 +72,7 @@ namespace HandGrenade
                     }
                     {
                         Vector3 vector = Vector3.Slerp(lastRotation, rotation, timeStacker);
-                        sLeaser.sprites[sprite].rotation = Custom.AimFromOneVectorToAnother(new Vector2(0f, 0f), vector);
+                        sLeaser.sprites[sprite].rotation = Custom.AimFromOneVectorToAnother(Vector2.zero, vector);
                     }
                 }
             }
@@ -260,7 +260,7 @@ namespace HandGrenade
                 room.AddObject(new SootMark(room, centerPosition, 80f, true));
                 room.AddObject(new Explosion(room, this, centerPosition, 7, 250f, 6.2f, 2f, 280f, 0.25f, thrownBy, 0.7f, 160f, 1f));
                 room.AddObject(new Explosion.ExplosionLight(centerPosition, 280f, 1f, 7, Color.white));
-                room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, new Color(1f, 1f, 1f)));
+                room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, Color.white));
                 room.AddObject(new ExplosionSpikes(room, centerPosition, 14, 30f, 9f, 7f, 170f, Color.white));
                 room.AddObject(new ShockWave(centerPosition, 330f, 0.045f, 5, false));
 
@@ -272,7 +272,7 @@ namespace HandGrenade
                 {
                     // Fragments are spread evenly around a full circle, starting straight up at
                     // (0, 1). For example, 8 fragments are 45 degrees apart.
-                    float f = 6.28318548f / fragments * k;
+                    float f = Mathf.PI * 2f / fragments * k;
                     Vector2 a = new Vector2(Mathf.Sin(f), Mathf.Cos(f));
 
                     // Fragments carry KillTagHolder, so kills are credited to the player who
@@ -324,7 +324,7 @@ namespace HandGrenade
             // The body is rebuilt after the base constructor so this type can use its own bounce
             // setting.
             bodyChunks = new BodyChunk[1];
-            bodyChunks[0] = new BodyChunk(this, 0, new Vector2(0f, 0f), 11f, 0.2f);
+            bodyChunks[0] = new BodyChunk(this, 0, Vector2.zero, 11f, 0.2f);
             bodyChunkConnections = new BodyChunkConnection[0];
             airFriction = 0.999f;
             gravity = 0.9f;
@@ -359,7 +359,7 @@ namespace HandGrenade
                 // than the small damage values.
                 room.AddObject(new Explosion(room, this, centerPosition, 7, 2500f, 0.1f, 0.1f, 280f, 250000f, thrownBy, 0.7f, 160f, 1f));
                 room.AddObject(new Explosion.ExplosionLight(centerPosition, 280f, 1f, 7, Color.white));
-                room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, new Color(1f, 1f, 1f)));
+                room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, Color.white));
                 room.AddObject(new ExplosionSpikes(room, centerPosition, 14, 30f, 9f, 7f, 170f, Color.white));
                 room.AddObject(new ShockWave(centerPosition, 330f, 0.045f, 5, false));
 
@@ -393,7 +393,7 @@ namespace HandGrenade
             public SuperFlareBomb(AbstractPhysicalObject abstractPhysicalObject, World world) : base(abstractPhysicalObject, world) 
             {
                 bodyChunks = new BodyChunk[1];
-                bodyChunks[0] = new BodyChunk(this, 0, new Vector2(0f, 0f), 5f, 0.07f);
+                bodyChunks[0] = new BodyChunk(this, 0, Vector2.zero, 5f, 0.07f);
                 bodyChunkConnections = new BodyChunkConnection[0];
                 airFriction = 0.99f;
                 gravity = 0.9f;
@@ -435,7 +435,7 @@ namespace HandGrenade
             Abstr = abstr;
 
             bodyChunks = new BodyChunk[1];
-            bodyChunks[0] = new BodyChunk(this, 0, new Vector2(0f, 0f), 11f, 0.2f);
+            bodyChunks[0] = new BodyChunk(this, 0, Vector2.zero, 11f, 0.2f);
             bodyChunkConnections = new BodyChunkConnection[0];
             airFriction = 0.999f;
             gravity = 0.9f;

@@ -23,7 +23,7 @@ namespace HandGrenade
     /// Plugin entry point. It installs the hooks, registers the grenade Fisobs types, mirrors menu
     /// settings into static fields, and loads sprites after mods initialise.
     /// </summary>
-    [BepInPlugin("Modmaker.HandGrenade", "Hand Grenade", "1.2.1")]
+    [BepInPlugin(PLUGIN_GUID, PLUGIN_NAME, PLUGIN_VERSION)]
     [BepInDependency("fisobs", BepInDependency.DependencyFlags.SoftDependency)]
     [BepInDependency("Dino.DinoLib", BepInDependency.DependencyFlags.SoftDependency)]
     [BepInDependency("expeditionenhanced", BepInDependency.DependencyFlags.SoftDependency)]
