@@ -10,7 +10,7 @@ namespace HandGrenade
         /// Used when creating a new frag grenade; the object type is always
         /// GrenadeFisob.HandGrenade and nothing is realized yet.
         /// </summary>
-        public AbstractFragGrenade(World world, WorldCoordinate pos, EntityID ID) : base(world, GrenadeFisob.HandGrenade, (PhysicalObject)null, pos, ID)
+        public AbstractFragGrenade(World world, WorldCoordinate pos, EntityID ID) : base(world, GrenadeFisob.HandGrenade, null, pos, ID)
         {
         }
         /// <summary>
@@ -33,12 +33,12 @@ namespace HandGrenade
         public override string ToString()
         {
             // The save string has no extra fields, so nothing beyond the base save data is kept.
-            return this.SaveToString($"");
+            return this.SaveToString("");
         }
     }
     public class AbstractFlashbang : AbstractPhysicalObject
     {
-        public AbstractFlashbang(World world, WorldCoordinate pos, EntityID ID) : base(world, FlashbangFisob.FlashbangType, (PhysicalObject)null, pos, ID)
+        public AbstractFlashbang(World world, WorldCoordinate pos, EntityID ID) : base(world, FlashbangFisob.FlashbangType, null, pos, ID)
         {
         }
 
@@ -57,12 +57,12 @@ namespace HandGrenade
 
         public override string ToString()
         {
-            return this.SaveToString($"");
+            return this.SaveToString("");
         }
     }
     public class AbstractSmokeGrenade : AbstractPhysicalObject
     {
-        public AbstractSmokeGrenade(World world, WorldCoordinate pos, EntityID ID) : base(world, SmokeGrenadeFisob.Smoke, (PhysicalObject)null, pos, ID)
+        public AbstractSmokeGrenade(World world, WorldCoordinate pos, EntityID ID) : base(world, SmokeGrenadeFisob.Smoke, null, pos, ID)
         {
         }
         /// <summary>
@@ -80,7 +80,7 @@ namespace HandGrenade
 
         public override string ToString()
         {
-            return this.SaveToString($"");
+            return this.SaveToString("");
         }
     }
 }

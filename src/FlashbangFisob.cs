@@ -24,9 +24,7 @@ namespace HandGrenade
         /// </summary>
         public override AbstractPhysicalObject Parse(World world, EntitySaveData saveData, SandboxUnlock unlock)
         {
-            
-            AbstractPhysicalObject AbstrFlashbang = new AbstractFlashbang(world, saveData.Pos, saveData.ID);
-            return AbstrFlashbang;
+            return new AbstractFlashbang(world, saveData.Pos, saveData.ID);
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace HandGrenade
         {
             // The check casts to HandGrenade, so with a realized Flashbang the cast gives null and
             // the score is always 2.
-            if ((this.abstr.realizedObject as HandGrenade)!=null && (this.abstr.realizedObject as HandGrenade).ignited)
+            if (this.abstr.realizedObject is HandGrenade grenade && grenade.ignited)
             {
                 score = 0;
             }

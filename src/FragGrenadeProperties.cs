@@ -26,7 +26,7 @@ namespace HandGrenade
         /// </summary>
         public override void ScavWeaponPickupScore(Scavenger scav, ref int score)
         {
-            if ((this.abstr.realizedObject as HandGrenade)!=null && (this.abstr.realizedObject as HandGrenade).ignited) { 
+            if (this.abstr.realizedObject is HandGrenade grenade && grenade.ignited) { 
                 score = 0; 
                 return;
             }

@@ -28,9 +28,7 @@ namespace HandGrenade
         /// </summary>
         public override AbstractPhysicalObject Parse(World world, EntitySaveData saveData, SandboxUnlock unlock)
         {
-            
-            AbstractPhysicalObject AbstrGrenade = new AbstractFragGrenade(world, saveData.Pos, saveData.ID);
-            return AbstrGrenade;
+            return new AbstractFragGrenade(world, saveData.Pos, saveData.ID);
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace HandGrenade
         public HandGrenade(AbstractPhysicalObject abstr, Vector2 pos, Vector2 vel) : base(abstr, abstr.world)
         {
             // Abstr stays null when the abstract object is some other type.
-            if (abstr is AbstractFragGrenade) Abstr = abstr as AbstractFragGrenade;
+            Abstr = abstr as AbstractFragGrenade;
             bodyChunks = new BodyChunk[1];
             bodyChunks[0] = new BodyChunk(this, 0, Vector2.zero, 11f, 0.2f);
             bodyChunkConnections = new BodyChunkConnection[0];
@@ -224,9 +224,8 @@ namespace HandGrenade
             var abstractPin = new AbstractPhysicalObject(room.world, EnumExt_Grenade.pinType, null, room.GetWorldCoordinate(firstChunk.pos), room.game.GetNewID());
             room.abstractRoom.AddEntity(abstractPin);
             abstractPin.RealizeInRoom();
-            GrenadePin pin = abstractPin.realizedObject as GrenadePin;
             room.PlaySound(SoundID.Snail_Pop, firstChunk);
-            pin.firstChunk.vel = Vector2.one * 5f;
+            abstractPin.realizedObject.firstChunk.vel = Vector2.one * 5f;
             pinPulled = true;
         }
 
@@ -235,9 +234,8 @@ namespace HandGrenade
             var abstractLever = new AbstractPhysicalObject(room.world, EnumExt_Grenade.leverType, null, room.GetWorldCoordinate(firstChunk.pos), room.game.GetNewID());
             room.abstractRoom.AddEntity(abstractLever);
             abstractLever.RealizeInRoom();
-            GrenadeLever lever = abstractLever.realizedObject as GrenadeLever;
             room.PlaySound(SoundID.Gate_Clamp_Lock, firstChunk, false, 0.5f, 3f);
-            lever.firstChunk.vel = Custom.PerpendicularVector(rotation) * -5f;
+            abstractLever.realizedObject.firstChunk.vel = Custom.PerpendicularVector(rotation) * -5f;
             leverReleased = true;
         }
 
@@ -277,7 +275,7 @@ namespace HandGrenade
 
                     // Fragments carry KillTagHolder, so kills are credited to the player who
                     // pulled the pin.
-                    var fragment = new Bullet(this, KillTagHolder, room, firstChunk.pos, a, (float)10000, fragmentDamage, 35f, lifeTime, Color.white, 20, true, 1f, 1, 1f);
+                    var fragment = new Bullet(this, KillTagHolder, room, firstChunk.pos, a, 10000f, fragmentDamage, 35f, lifeTime, Color.white, 20, true, 1f, 1, 1f);
                     room.AddObject(fragment);
                 }
 
@@ -366,8 +364,8 @@ namespace HandGrenade
                 AbstractConsumable flare = new AbstractConsumable(room.world, EnumExt_Grenade.flareType, null, room.GetWorldCoordinate(firstChunk.pos), room.game.GetNewID(), -1, -1, null);
                 room.abstractRoom.AddEntity(flare);
                 flare.RealizeInRoom();
-                (flare.realizedObject as FlareBomb).firstChunk.pos = firstChunk.pos;
-                (flare.realizedObject as FlareBomb).firstChunk.lastPos = firstChunk.lastPos;
+                flare.realizedObject.firstChunk.pos = firstChunk.pos;
+                flare.realizedObject.firstChunk.lastPos = firstChunk.lastPos;
                 (flare.realizedObject as FlareBomb).StartBurn();
 
 
@@ -491,7 +489,7 @@ namespace HandGrenade
                             // and 5.
                             if (rng > 0.5f)
                             {
-                                smoke.EmitBigSmoke((rng) * 5f);
+                                smoke.EmitBigSmoke(rng * 5f);
                             }
                         }
                     }

@@ -91,8 +91,7 @@ namespace HandGrenade
                         bomb.Destroy();
                         self.room.abstractRoom.AddEntity(absGrenade);
                         absGrenade.RealizeInRoom();
-                        HandGrenade frag = absGrenade.realizedObject as HandGrenade;
-                        self.SlugcatGrab(frag, i);
+                        self.SlugcatGrab(absGrenade.realizedObject, i);
 
                     }
                 }

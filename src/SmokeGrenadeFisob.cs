@@ -28,9 +28,7 @@ namespace HandGrenade
         /// </summary>
         public override AbstractPhysicalObject Parse(World world, EntitySaveData saveData, SandboxUnlock unlock)
         {
-            
-            AbstractPhysicalObject AbstractSmokeGrenade = new AbstractSmokeGrenade(world, saveData.Pos, saveData.ID);
-            return AbstractSmokeGrenade;
+            return new AbstractSmokeGrenade(world, saveData.Pos, saveData.ID);
         }
 
         /// <summary>
