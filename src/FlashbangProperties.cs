@@ -13,8 +13,7 @@ namespace HandGrenade
         }
         public override void ScavWeaponPickupScore(Scavenger scav, ref int score)
         {
-            // The check casts to HandGrenade, so with a realized Flashbang the cast gives null and
-            // the score is always 2.
+            // Flashbang derives from HandGrenade, so a lit flashbang scores 0 and any other 2.
             if (this.abstr.realizedObject is HandGrenade grenade && grenade.ignited)
             {
                 score = 0;
