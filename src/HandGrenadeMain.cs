@@ -270,12 +270,12 @@ namespace HandGrenade
                 {
                     // Fragments are spread evenly around a full circle, starting straight up at
                     // (0, 1). For example, 8 fragments are 45 degrees apart.
-                    float f = Mathf.PI * 2f / fragments * k;
-                    Vector2 a = new Vector2(Mathf.Sin(f), Mathf.Cos(f));
+                    float angle = Mathf.PI * 2f / fragments * k;
+                    Vector2 direction = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle));
 
                     // Fragments carry KillTagHolder, so kills are credited to the player who
                     // pulled the pin.
-                    var fragment = new Bullet(this, KillTagHolder, room, firstChunk.pos, a, 10000f, fragmentDamage, 35f, lifeTime, Color.white, 20, true, 1f, 1, 1f);
+                    var fragment = new Bullet(this, KillTagHolder, room, firstChunk.pos, direction, 10000f, fragmentDamage, 35f, lifeTime, Color.white, 20, true, 1f, 1, 1f);
                     room.AddObject(fragment);
                 }
 

@@ -267,7 +267,7 @@ namespace HandGrenade
             Debug.Log("Scav Grenade0");
             if (self.squad.missionType == ScavengerAbstractAI.ScavengerSquad.MissionID.HuntCreature || self.squad.missionType == ScavengerAbstractAI.ScavengerSquad.MissionID.ProtectCreature || self.squad.missionType == ScavengerAbstractAI.ScavengerSquad.MissionID.GuardOutpost)
             {
-                int grenadeCount = 0;
+                int occupiedCount = 0;
                 int grenadeGrasp = -1;
                 bool[] occGrasps = new bool[4];
                 // The list is walked backwards because Deactivate can remove entries from
@@ -282,7 +282,7 @@ namespace HandGrenade
                         if (grasp >= 0 && grasp < 4)
                         {
                             occGrasps[grasp] = true;
-                            grenadeCount++;
+                            occupiedCount++;
                         }
                         else
                         {
@@ -293,7 +293,7 @@ namespace HandGrenade
                 }
                 // When all four grasps are full, one grip is released so a grenade always has a
                 // free hand.
-                if (grenadeCount == 4)
+                if (occupiedCount == 4)
                 {
                     for (int g = absCreature.stuckObjects.Count - 1; g >= 0; g--)
                     {
@@ -301,7 +301,7 @@ namespace HandGrenade
                         {
                             int grasp = (absCreature.stuckObjects[g] as AbstractPhysicalObject.CreatureGripStick).grasp;
                             absCreature.stuckObjects[g].Deactivate();
-                            grenadeCount--;
+                            occupiedCount--;
                             occGrasps[grasp] = false;
                             break;
                         }
@@ -416,14 +416,14 @@ namespace HandGrenade
                 for (int i = spawnAmount; i > 0; i--)
                 {
                     // generate random tile
-                    RWCustom.IntVector2 idx = self.scavAccessibleTiles[UnityEngine.Random.Range(0, self.scavAccessibleTiles.Count)];
+                    IntVector2 tile = self.scavAccessibleTiles[UnityEngine.Random.Range(0, self.scavAccessibleTiles.Count)];
 
-                    AbstractPhysicalObject fragment = new AbstractFragGrenade(room.world, room.GetWorldCoordinate(idx), room.game.GetNewID());
+                    AbstractPhysicalObject absGrenade = new AbstractFragGrenade(room.world, room.GetWorldCoordinate(tile), room.game.GetNewID());
 
                     // Adding the grenade to outPostProperty marks it as outpost property as well
                     // as placing it in the room.
-                    self.outPostProperty.Add(fragment);
-                    room.abstractRoom.AddEntity(fragment);
+                    self.outPostProperty.Add(absGrenade);
+                    room.abstractRoom.AddEntity(absGrenade);
                 }
             }
 
