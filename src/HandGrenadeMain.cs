@@ -63,18 +63,10 @@ namespace HandGrenade
         {
             for (var sprite = 0; sprite < sLeaser.sprites.Length; sprite++)
             {
-                {
-                    {
-                        sLeaser.sprites[sprite].x = Mathf.Lerp(firstChunk.lastPos.x, firstChunk.pos.x, timeStacker) - camPos.x;
-                    }
-                    {
-                        sLeaser.sprites[sprite].y = Mathf.Lerp(firstChunk.lastPos.y, firstChunk.pos.y, timeStacker) - camPos.y;
-                    }
-                    {
-                        Vector3 vector = Vector3.Slerp(lastRotation, rotation, timeStacker);
-                        sLeaser.sprites[sprite].rotation = Custom.AimFromOneVectorToAnother(Vector2.zero, vector);
-                    }
-                }
+                sLeaser.sprites[sprite].x = Mathf.Lerp(firstChunk.lastPos.x, firstChunk.pos.x, timeStacker) - camPos.x;
+                sLeaser.sprites[sprite].y = Mathf.Lerp(firstChunk.lastPos.y, firstChunk.pos.y, timeStacker) - camPos.y;
+                Vector3 vector = Vector3.Slerp(lastRotation, rotation, timeStacker);
+                sLeaser.sprites[sprite].rotation = Custom.AimFromOneVectorToAnother(Vector2.zero, vector);
             }
 
             // The pin and lever sprites are hidden once those parts have been spawned as separate
@@ -251,36 +243,34 @@ namespace HandGrenade
             // deletion. Only the damage and effects are skipped.
             if (slatedForDeletetion) return;
 
+            // The blast is centred 35% of the way back toward the last position, slightly
+            // behind a fast-moving grenade.
+            Vector2 centerPosition = Vector2.Lerp(firstChunk.pos, firstChunk.lastPos, 0.35f);
+            room.AddObject(new SootMark(room, centerPosition, 80f, true));
+            room.AddObject(new Explosion(room, this, centerPosition, 7, 250f, 6.2f, 2f, 280f, 0.25f, thrownBy, 0.7f, 160f, 1f));
+            room.AddObject(new Explosion.ExplosionLight(centerPosition, 280f, 1f, 7, Color.white));
+            room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, Color.white));
+            room.AddObject(new ExplosionSpikes(room, centerPosition, 14, 30f, 9f, 7f, 170f, Color.white));
+            room.AddObject(new ShockWave(centerPosition, 330f, 0.045f, 5, false));
+
+            int fragments = HandGrenadeMain.fragGrenadeFragmentNumber;
+            float lifeTime = 300f;
+            float fragmentDamage = HandGrenadeMain.fragmentDamage;
+
+            for (int k = 0; k < fragments; k++)
             {
-                // The blast is centred 35% of the way back toward the last position, slightly
-                // behind a fast-moving grenade.
-                Vector2 centerPosition = Vector2.Lerp(firstChunk.pos, firstChunk.lastPos, 0.35f);
-                room.AddObject(new SootMark(room, centerPosition, 80f, true));
-                room.AddObject(new Explosion(room, this, centerPosition, 7, 250f, 6.2f, 2f, 280f, 0.25f, thrownBy, 0.7f, 160f, 1f));
-                room.AddObject(new Explosion.ExplosionLight(centerPosition, 280f, 1f, 7, Color.white));
-                room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, Color.white));
-                room.AddObject(new ExplosionSpikes(room, centerPosition, 14, 30f, 9f, 7f, 170f, Color.white));
-                room.AddObject(new ShockWave(centerPosition, 330f, 0.045f, 5, false));
+                // Fragments are spread evenly around a full circle, starting straight up at
+                // (0, 1). For example, 8 fragments are 45 degrees apart.
+                float angle = Mathf.PI * 2f / fragments * k;
+                Vector2 direction = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle));
 
-                int fragments = HandGrenadeMain.fragGrenadeFragmentNumber;
-                float lifeTime = 300f;
-                float fragmentDamage = HandGrenadeMain.fragmentDamage;
-
-                for (int k = 0; k < fragments; k++)
-                {
-                    // Fragments are spread evenly around a full circle, starting straight up at
-                    // (0, 1). For example, 8 fragments are 45 degrees apart.
-                    float angle = Mathf.PI * 2f / fragments * k;
-                    Vector2 direction = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle));
-
-                    // Fragments carry KillTagHolder, so kills are credited to the player who
-                    // pulled the pin.
-                    var fragment = new Bullet(this, KillTagHolder, room, firstChunk.pos, direction, 10000f, fragmentDamage, 35f, lifeTime, Color.white, 20, true, 1f, 1, 1f);
-                    room.AddObject(fragment);
-                }
-
-                Destroy();
+                // Fragments carry KillTagHolder, so kills are credited to the player who
+                // pulled the pin.
+                var fragment = new Bullet(this, KillTagHolder, room, firstChunk.pos, direction, 10000f, fragmentDamage, 35f, lifeTime, Color.white, 20, true, 1f, 1, 1f);
+                room.AddObject(fragment);
             }
+
+            Destroy();
         }
 
         /// <summary>
@@ -298,14 +288,12 @@ namespace HandGrenade
                 return false;
             }
 
-            {
-                vibrate = 20;
-                ChangeMode(Mode.Free);
-                // Hitting an object reverses the velocity and scales it by half of bounce times
-                // 2.5. A random push of 10% to 40% of the speed is added, so rebounds scatter.
-                firstChunk.vel = firstChunk.vel * -0.5f * (bounce * 2.5f) + Custom.DegToVec(UnityEngine.Random.value * 360f) * Mathf.Lerp(0.1f, 0.4f, UnityEngine.Random.value) * firstChunk.vel.magnitude;
-                SetRandomSpin();
-            }
+            vibrate = 20;
+            ChangeMode(Mode.Free);
+            // Hitting an object reverses the velocity and scales it by half of bounce times
+            // 2.5. A random push of 10% to 40% of the speed is added, so rebounds scatter.
+            firstChunk.vel = firstChunk.vel * -0.5f * (bounce * 2.5f) + Custom.DegToVec(UnityEngine.Random.value * 360f) * Mathf.Lerp(0.1f, 0.4f, UnityEngine.Random.value) * firstChunk.vel.magnitude;
+            SetRandomSpin();
 
             return true;
         }
@@ -351,38 +339,36 @@ namespace HandGrenade
             room.PlaySound(SoundID.Firecracker_Bang, firstChunk, false, 2f, 1f);
             if (slatedForDeletetion) return;
 
+            Vector2 centerPosition = Vector2.Lerp(firstChunk.pos, firstChunk.lastPos, 0.35f);
+            // The very large fourth-from-last argument is what makes this blast stun rather
+            // than the small damage values.
+            room.AddObject(new Explosion(room, this, centerPosition, 7, 2500f, 0.1f, 0.1f, 280f, 250000f, thrownBy, 0.7f, 160f, 1f));
+            room.AddObject(new Explosion.ExplosionLight(centerPosition, 280f, 1f, 7, Color.white));
+            room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, Color.white));
+            room.AddObject(new ExplosionSpikes(room, centerPosition, 14, 30f, 9f, 7f, 170f, Color.white));
+            room.AddObject(new ShockWave(centerPosition, 330f, 0.045f, 5, false));
+
+            AbstractConsumable flare = new AbstractConsumable(room.world, EnumExt_Grenade.flareType, null, room.GetWorldCoordinate(firstChunk.pos), room.game.GetNewID(), -1, -1, null);
+            room.abstractRoom.AddEntity(flare);
+            flare.RealizeInRoom();
+            flare.realizedObject.firstChunk.pos = firstChunk.pos;
+            flare.realizedObject.firstChunk.lastPos = firstChunk.lastPos;
+            (flare.realizedObject as FlareBomb).StartBurn();
+
+
+            // Deafening lasts twice the configured value. For example, a setting of 100 gives
+            // 200 ticks.
+            int deafenTime = HandGrenadeMain.flashbangDeafenTime * 2;
+            int blindTime = HandGrenadeMain.flashbangBlindTime;
+            // Every creature in the room is affected, with no check on distance or line of
+            // sight.
+            for (int p = 0; p < room.abstractRoom.creatures.Count; p++)
             {
-                Vector2 centerPosition = Vector2.Lerp(firstChunk.pos, firstChunk.lastPos, 0.35f);
-                // The very large fourth-from-last argument is what makes this blast stun rather
-                // than the small damage values.
-                room.AddObject(new Explosion(room, this, centerPosition, 7, 2500f, 0.1f, 0.1f, 280f, 250000f, thrownBy, 0.7f, 160f, 1f));
-                room.AddObject(new Explosion.ExplosionLight(centerPosition, 280f, 1f, 7, Color.white));
-                room.AddObject(new Explosion.ExplosionLight(centerPosition, 230f, 1f, 3, Color.white));
-                room.AddObject(new ExplosionSpikes(room, centerPosition, 14, 30f, 9f, 7f, 170f, Color.white));
-                room.AddObject(new ShockWave(centerPosition, 330f, 0.045f, 5, false));
-
-                AbstractConsumable flare = new AbstractConsumable(room.world, EnumExt_Grenade.flareType, null, room.GetWorldCoordinate(firstChunk.pos), room.game.GetNewID(), -1, -1, null);
-                room.abstractRoom.AddEntity(flare);
-                flare.RealizeInRoom();
-                flare.realizedObject.firstChunk.pos = firstChunk.pos;
-                flare.realizedObject.firstChunk.lastPos = firstChunk.lastPos;
-                (flare.realizedObject as FlareBomb).StartBurn();
-
-
-                // Deafening lasts twice the configured value. For example, a setting of 100 gives
-                // 200 ticks.
-                int deafenTime = HandGrenadeMain.flashbangDeafenTime * 2;
-                int blindTime = HandGrenadeMain.flashbangBlindTime;
-                // Every creature in the room is affected, with no check on distance or line of
-                // sight.
-                for (int p = 0; p < room.abstractRoom.creatures.Count; p++)
-                {
-                    room.abstractRoom.creatures[p].realizedCreature?.Deafen(deafenTime);
-                    room.abstractRoom.creatures[p].realizedCreature?.Blind(blindTime);
-                }
-
-                Destroy();
+                room.abstractRoom.creatures[p].realizedCreature?.Deafen(deafenTime);
+                room.abstractRoom.creatures[p].realizedCreature?.Blind(blindTime);
             }
+
+            Destroy();
         }
 
         public class SuperFlareBomb : FlareBomb
