@@ -39,7 +39,7 @@ namespace HandGrenade
         public override void ScavWeaponUseScore(Scavenger scav, ref int score)
         {
             if (scav.AI.currentViolenceType == ScavengerAI.ViolenceType.Lethal) { score = 3; }
-            else { score = 0; };
+            else { score = 0; }
         }
 
         public override void Grabability(Player player, ref Player.ObjectGrabability grabability)

@@ -25,7 +25,7 @@ namespace HandGrenade
         {
             // Scavengers prefer smoke when not in Lethal mode, scoring 3 there and 2 in Lethal.
             if (scav.AI.currentViolenceType == ScavengerAI.ViolenceType.Lethal) {  score = 2; }
-            else { score = 3; };
+            else { score = 3; }
         }
     }
 }
