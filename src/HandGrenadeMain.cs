@@ -301,7 +301,7 @@ namespace HandGrenade
 
     public class Flashbang : HandGrenade
     {
-        public AbstractFlashbang Abstr { get; }
+        public new AbstractFlashbang Abstr { get; }
 
         public Flashbang(AbstractFlashbang abstr, Vector2 pos, Vector2 vel) : base(abstr, pos, vel) 
         {
@@ -408,7 +408,7 @@ namespace HandGrenade
 
     public class SmokeGrenade : HandGrenade
     {
-        public AbstractSmokeGrenade Abstr { get; }
+        public new AbstractSmokeGrenade Abstr { get; }
 
         BlackHaze smoke;
 
